@@ -204,4 +204,49 @@ namespace TexasHoldemMod
         internal static string ButtonLabel { get { return IsEnglish ? "中文" : "EN"; } }
         internal static string CurrentLabel { get { return IsEnglish ? "English" : "中文"; } }
     }
+
+    /// <summary>德州扑克菜单（菜单键开关）：只用 GUI.Box/Label/Button + Rect 即时绘制
+    /// （IL2CPP 下 GUILayout 的 params 数组和 GUI.Window 的委托需额外互操作）。</summary>
+    internal static class TexasUI
+    {
+        static bool _show;
+
+        internal static void Toggle() { _show = !_show; }
+
+        internal static void Draw()
+        {
+            if (!_show) return;
+            float x = 20, y = 20, w = 360, h = 26;
+            GUI.Box(new Rect(x, y, w, 300), I18n.T("德州扑克", "Texas Hold'em"));
+            y += 30;
+            GUI.Label(new Rect(x + 10, y, 200, h), I18n.T("语言：", "Language: ") + I18n.CurrentLabel);
+            if (GUI.Button(new Rect(x + w - 90, y, 80, h), I18n.ButtonLabel)) I18n.Toggle();
+            y += 30;
+            GUI.Label(new Rect(x + 10, y, w - 20, 50), TexasTool.Status);
+            y += 56;
+
+            // ---------- 牌桌设置（改动即写回配置文件，下一局发牌生效） ----------
+            var count = TexasTool.PlayerCountEntry;
+            GUI.Label(new Rect(x + 10, y, 200, h), I18n.T("人数：", "Players: ") + count.Value);
+            if (GUI.Button(new Rect(x + w - 130, y, 55, h), "-")) count.Value = Mathf.Clamp(count.Value - 1, 2, 8);
+            if (GUI.Button(new Rect(x + w - 65, y, 55, h), "+")) count.Value = Mathf.Clamp(count.Value + 1, 2, 8);
+            y += 30;
+            var ante = TexasTool.AnteEntry;
+            GUI.Label(new Rect(x + 10, y, 200, h), I18n.T("底注：", "Ante: ") + ante.Value);
+            if (GUI.Button(new Rect(x + w - 130, y, 55, h), "-")) ante.Value = Mathf.Max(ante.Value - 10, 0);
+            if (GUI.Button(new Rect(x + w - 65, y, 55, h), "+")) ante.Value = ante.Value + 10;
+            y += 30;
+            var host = TexasTool.HostModeEntry;
+            if (GUI.Button(new Rect(x + 10, y, w - 20, h), host.Value ? I18n.T("房主模式：开", "Host mode: on") : I18n.T("房主模式：关", "Host mode: off"))) host.Value = !host.Value;
+            y += 40;
+
+            // ---------- 牌局操作 ----------
+            float bw = (w - 20) / 5f;
+            if (GUI.Button(new Rect(x + 10, y, bw - 4, h), I18n.T("发牌", "Deal"))) TexasTool.StartGame();
+            if (GUI.Button(new Rect(x + 10 + bw, y, bw - 4, h), I18n.T("翻牌", "Flop"))) TexasTool.Flop();
+            if (GUI.Button(new Rect(x + 10 + bw * 2, y, bw - 4, h), I18n.T("转牌", "Turn"))) TexasTool.Turn();
+            if (GUI.Button(new Rect(x + 10 + bw * 3, y, bw - 4, h), I18n.T("河牌", "River"))) TexasTool.River();
+            if (GUI.Button(new Rect(x + 10 + bw * 4, y, bw - 4, h), I18n.T("结束", "End"))) TexasTool.EndGame();
+        }
+    }
 }
