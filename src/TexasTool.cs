@@ -79,9 +79,9 @@ namespace TexasHoldemMod
         // ================================================================
         internal static void StartGame()
         {
-            // Decides how WriteSign sends text. Being the server, or having host mode on in
-            // config, selects ServerSetText.
-            _logicHost = NetworkServer.active || HostModeEntry.Value;
+            // Decides how WriteSign sends text. ServerSetText is server-only, so only the server
+            // selects it; a client asks the server with CmdSendNewText, whatever host mode says.
+            _logicHost = NetworkServer.active && HostModeEntry.Value;
             Status = I18n.T("发牌中…", "Dealing...");
             _seats.Clear(); _board.Clear();
 

@@ -1,6 +1,6 @@
 // Stand-in for the game's own types that the plug-in uses: players, their networking, props held
 // by a player, the sign's text input, and the text chat. A sign keeps the text last written to it
-// and which of its two methods wrote it.
+// and which of its two methods wrote it; ServerSetText is server-only and does nothing on a client.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Mirror;
@@ -27,7 +27,11 @@ public class PeckEffectTextInput : NetworkBehaviour
 {
     public string text = "";
     public string writtenBy = "";
-    public void ServerSetText(string text, string author) { this.text = text; writtenBy = nameof(ServerSetText); }
+    public void ServerSetText(string text, string author)
+    {
+        if (!NetworkServer.active) { System.Console.WriteLine("[Server] ServerSetText called on a client: ignored"); return; }
+        this.text = text; writtenBy = nameof(ServerSetText);
+    }
     public void CmdSendNewText(string text, string author) { this.text = text; writtenBy = nameof(CmdSendNewText); }
 }
 

@@ -58,7 +58,7 @@ namespace TexasHoldemMod.Tests
         }
 
         [Fact]
-        public void SignsAreWrittenByServerOrHostModeElseByClientCommand()
+        public void SignsAreWrittenByServerElseByClientCommand()
         {
             string WrittenBy()
             {
@@ -75,7 +75,7 @@ namespace TexasHoldemMod.Tests
                 NetworkServer.active = false;
                 Assert.Equal("CmdSendNewText", WrittenBy());
                 Game.Click(I18n.T("房主模式：关", "Host mode: off"));
-                Assert.Equal("ServerSetText", WrittenBy());
+                Assert.Equal("CmdSendNewText", WrittenBy());
             }
             finally { NetworkServer.active = true; TexasTool.HostModeEntry.Value = true; }
         }
