@@ -65,10 +65,8 @@ namespace TexasHoldemMod
             AnteEntry = cfg.Bind("德州扑克", "底注", 10, "每人每轮底注");
             HostModeEntry = cfg.Bind("德州扑克", "房主模式", true, "开=写牌走服务器所有人可见；关=客户端改字");
 
-            {
-                try { new Harmony("britetor.bigwalk.texas.chat").PatchAll(typeof(TexasChatPatch)); Log.LogInfo("[德州扑克] 聊天补丁安装成功"); }
-                catch (Exception ex) { Log.LogWarning("[德州扑克] 聊天补丁安装失败：" + ex.GetBaseException().Message); }
-            }
+            try { new Harmony("britetor.bigwalk.texas.chat").PatchAll(typeof(TexasChatPatch)); Log.LogInfo("[德州扑克] 聊天补丁安装成功"); }
+            catch (Exception ex) { Log.LogWarning("[德州扑克] 聊天补丁安装失败：" + ex.GetBaseException().Message); }
 
             Status = I18n.T("就绪：每人拿一块指示牌，房主点发牌", "Ready: each player holds a sign, host deals");
             Log.LogInfo("[德州扑克] " + Status);
