@@ -165,11 +165,10 @@ namespace TexasHoldemMod
         static void Showdown()
         {
             int bestIdx = -1; HandEvaluator.Result best = default(HandEvaluator.Result);
-            var commons = new List<string>(_board);
             for (int s = 0; s < _seats.Count; s++)
             {
                 var sg = _seats[s]; if (sg.folded) continue;
-                var all = new List<string>(commons); all.Add(sg.card1); all.Add(sg.card2);
+                var all = new List<string>(_board); all.Add(sg.card1); all.Add(sg.card2);
                 sg.best = HandEvaluator.Evaluate(all); _seats[s] = sg;
                 // Only a strictly better hand replaces the leader. On a tie the lower seat index
                 // takes the whole pot.
